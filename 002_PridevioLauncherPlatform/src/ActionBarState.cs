@@ -17,7 +17,7 @@ public static class ActionBarState {
 
     // Presence counts as "here" when it is online and either no product is asked for, the
     // channel names no product, or the products match.
-    public static PresenceMode Evaluate(bool mtaRunning, Launcher.Api.Presence presence,
+    public static PresenceMode Evaluate(bool mtaRunning, Presence presence,
         string productId = null, TimeSpan? sinceMtaClosed = null) {
         // A null presence is never "here". Product ids compare ignoring case, so "abc" matches
         // "ABC".
@@ -59,7 +59,7 @@ public static class ActionBarState {
         ChannelName(channel?.Name, channel?.Label);
 
     // Status sentences. Only the three normal modes speak; every other mode yields "".
-    public static string DescribePresence(PresenceMode mode, Launcher.Api.Presence presence) => mode switch {
+    public static string DescribePresence(PresenceMode mode, Presence presence) => mode switch {
         PresenceMode.Connected => $"Conectado em {ChannelName(presence?.Channel)}",
         PresenceMode.Connecting => "Conectando ao servidor…",
         PresenceMode.ElsewhereOnline => $"Sua conta está conectada em {ChannelName(presence?.Channel)} em outro computador",

@@ -1,7 +1,9 @@
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
+using System.Runtime.ExceptionServices;
 using System.Security.Cryptography;
 
 namespace Pridevio.Launcher.Platform;
@@ -55,6 +57,79 @@ public sealed class SecureDownloader : IDisposable
         // verified content.
         ManifestValidation.ParseVerified(bytes, reference.Sha256, reference.Size.Value);
         return bytes;
+    }
+
+    /// <summary>
+    /// Downloads one manifest file to root. Mirrors are tried by priority; each serves content by
+    /// its SHA-256, so any manifest path of the same content shares one address. The stored bytes
+    /// go to a ".part" file (resumed when one is left), a "gzip" file is unpacked to a ".verified"
+    /// side file, and the file takes its name only after its size and hash match.
+    /// </summary>
+    public async Task DownloadAsync(ManifestFile file, string root, IReadOnlyList<Mirror> mirrors, CancellationToken ct = default,
+        DownloadControl? control = null, IProgress<long>? bytesDownloaded = null)
+    {
+        if (!ManifestValidation.IsSha256(file.Sha256) || file.Size < 0 || file.StoredSize < 0 || file.Codec is not ("none" or "gzip"))
+        {
+            throw new InvalidDataException("Arquivo inválido no manifesto.");
+        }
+        string destination = ManifestValidation.ResolveDestination(root, file.Path);
+        string partial = destination + ".part";
+        string unpacked = destination + ".verified";
+        Directory.CreateDirectory(Path.GetDirectoryName(destination)!);
+        Exception? failure = new InvalidDataException("Nenhum espelho disponível.");
+        foreach (Mirror mirror in mirrors.OrderBy(item => item.Priority ?? int.MaxValue))
+        {
+            try
+            {
+                ManifestValidation.RejectExistingLinks(root, partial);
+                await FetchPartAsync(_policy.Validate(mirror.BaseUrl.TrimEnd('/') + "/" + file.Sha256!.ToLowerInvariant()),
+                    partial, file.StoredSize, ct, control, bytesDownloaded);
+                string verified = partial;
+                if (file.Codec == "gzip")
+                {
+                    ManifestValidation.RejectExistingLinks(root, unpacked);
+                    await using (FileStream packed = new(partial, FileMode.Open, FileAccess.Read, FileShare.Read, 65536, useAsync: true))
+                    await using (GZipStream input = new(packed, CompressionMode.Decompress))
+                    await using (FileStream output = new(unpacked, FileMode.Create, FileAccess.Write, FileShare.None, 65536, useAsync: true))
+                    {
+                        await CopyBoundedAsync(input, output, file.Size, ct, control);
+                    }
+                    verified = unpacked;
+                }
+                await using (FileStream stream = new(verified, FileMode.Open, FileAccess.Read, FileShare.Read, 65536, useAsync: true))
+                {
+                    if (stream.Length != file.Size || !CryptographicOperations.FixedTimeEquals(
+                        await SHA256.HashDataAsync(stream, ct), Convert.FromHexString(file.Sha256)))
+                    {
+                        throw new InvalidDataException("Hash do arquivo divergente.");
+                    }
+                }
+                ManifestValidation.RejectExistingLinks(root, destination);
+                ManifestValidation.RejectExistingLinks(root, verified);
+                File.Move(verified, destination, overwrite: true);
+                File.Delete(partial);
+                return;
+            }
+            catch (Exception error) when (!ct.IsCancellationRequested &&
+                error is HttpRequestException or IOException or InvalidDataException or OperationCanceledException)
+            {
+                // Bad content is discarded before the next mirror; a broken transfer keeps its
+                // ".part" so the next mirror resumes it.
+                if (error is InvalidDataException)
+                {
+                    File.Delete(partial);
+                }
+                File.Delete(unpacked);
+                failure = error;
+            }
+        }
+        // Content that failed its checks surfaces wrapped in an IOException, as InstallationErrors
+        // expects; network and disk failures keep their own type.
+        if (failure is InvalidDataException)
+        {
+            throw new IOException("Não foi possível baixar " + file.Path + ".", failure);
+        }
+        ExceptionDispatchInfo.Throw(failure);
     }
 
     public async Task<string> StageUpdateAsync(UpdateFile file, string stagingRoot, CancellationToken ct = default, IProgress<long>? bytesDownloaded = null)

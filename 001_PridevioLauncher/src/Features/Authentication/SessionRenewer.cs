@@ -64,7 +64,7 @@ public sealed class SessionRenewer(PridevioApiClient api, ISecureSessionStore st
                 _latestAccessToken = payload.Token;
                 return payload.Token;
             }
-            catch (PridevioApiException ex) when (ex.StatusCode is 400 or 401)
+            catch (PridevioApiException ex) when (ex.StatusCode is System.Net.HttpStatusCode.BadRequest or System.Net.HttpStatusCode.Unauthorized)
             {
                 _refreshToken = null;
                 await store.ClearAsync(ct);
