@@ -1,10 +1,6 @@
-using Pridevio.Launcher.CommandLine;
 using Pridevio.Launcher.Infrastructure;
 using Pridevio.Launcher.Platform;
 using Pridevio.Launcher.Services;
-using Pridevio.Launcher.WinUI.Behaviors;
-using Pridevio.Launcher.WinUI.Components.KitHeader;
-using Pridevio.Launcher.WinUI.Services.Settings;
 using Microsoft.UI;
 using Microsoft.UI.Input;
 using Microsoft.UI.Windowing;

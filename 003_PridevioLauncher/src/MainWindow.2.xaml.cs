@@ -11,7 +11,6 @@ using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using Pridevio.Launcher;
-using Pridevio.Launcher.Features;
 using Pridevio.Launcher.Features.Notifications;
 using Pridevio.Launcher.Platform;
 using Pridevio.Launcher.Services;

@@ -7,11 +7,7 @@ using System.Threading.Tasks;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Pridevio.Launcher.Contracts;
-using Pridevio.Launcher.Features.Library;
-using Pridevio.Launcher.Features.MultiTheftAuto;
 using Pridevio.Launcher.Features.Notifications;
-using Pridevio.Launcher.Features.Onboarding;
-using Pridevio.Launcher.Features.Settings;
 
 namespace Pridevio.Launcher;
 

@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using System.Text.Json;
 using Pridevio.Launcher.Controls;
-using Pridevio.Launcher.Core;
 using Microsoft.UI;
 using Microsoft.UI.Windowing;
 using Microsoft.UI.Xaml;

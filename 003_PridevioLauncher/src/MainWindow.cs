@@ -1,7 +1,5 @@
 using Pridevio.Launcher.Contracts;
-using Pridevio.Launcher.Core;
 using Pridevio.Launcher.Platform;
-using LauncherHardware = Pridevio.Launcher.Platform.Hardware;
 using Pridevio.Launcher.Services;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
