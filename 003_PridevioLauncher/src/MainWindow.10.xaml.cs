@@ -55,7 +55,7 @@ public sealed partial class MainWindow : Window
             ? null
             : await new MtaBuildProbe().GetBuildAsync(targetRoot, _lifetimeCancellation.Token);
         var requiredBuild = _currentInstallPlan?.Mta?.MinBuild;
-        SetInstallCheck(
+        ShowCheckResult(
             InstallCheckMtaIcon,
             InstallCheckMtaText,
             existingBuild.HasValue,
@@ -66,7 +66,7 @@ public sealed partial class MainWindow : Window
         // found, the check always fails.
         var buildReady = existingBuild.HasValue
             && (!requiredBuild.HasValue || existingBuild.Value >= requiredBuild.Value);
-        SetInstallCheck(
+        ShowCheckResult(
             InstallCheckBuildIcon,
             InstallCheckBuildText,
             buildReady,
@@ -92,7 +92,7 @@ public sealed partial class MainWindow : Window
             // With no known requirement the check passes. The figures divide by 1,073,741,824, so
             // 5,368,709,120 free bytes shows as 5.0 GB.
             var enough = !requiredDisk.HasValue || available >= requiredDisk.Value;
-            SetInstallCheck(
+            ShowCheckResult(
                 InstallCheckDiskIcon,
                 InstallCheckDiskText,
                 enough,
@@ -102,7 +102,7 @@ public sealed partial class MainWindow : Window
         }
         catch (Exception)
         {
-            SetInstallCheck(InstallCheckDiskIcon, InstallCheckDiskText, false, "Não foi possível consultar o espaço em disco");
+            ShowCheckResult(InstallCheckDiskIcon, InstallCheckDiskText, false, "Não foi possível consultar o espaço em disco");
         }
     }
 
@@ -127,6 +127,13 @@ public sealed partial class MainWindow : Window
             var product = item.Product;
             _selectedProduct = item;
             var theme = LauncherPlatformThemes.Resolve(product.Platform);
+            HomeLogoImage.Source = item.Cover;
+            HomeServerTitleText.Text = product.Name;
+            HomeServerTitleText.Visibility = item.Cover is null ? Visibility.Visible : Visibility.Collapsed;
+            HomePlatformText.Text = theme.DisplayName;
+            HomePlatformLogoImage.Source = new BitmapImage(new Uri(theme.FallbackLogoUri));
+            HomeOnlineText.Text = item.OnlineText;
+            HomeVersionText.Text = $"Versão: {_platformCatalog?.Products?.FirstOrDefault(p => p.Id == product.Id)?.Install?.Version ?? "—"}";
             var selectionToken = selectionCancellation.Token;
             if (!_homeShown) ShowHomeSkeleton();
             string? backgroundUrl = product.Background?.Url ?? product.Cover?.Url;
@@ -150,7 +157,7 @@ public sealed partial class MainWindow : Window
             // A remembered primary action is reused so switching back to a product does not flash
             // a loading state.
             if (_lastPrimary.TryGetValue(product.Id, out var primary))
-                SetPrimary(primary.Label, primary.Command, primary.Enabled, primary.Velvet);
+                SetPrimary(primary.Kind, primary.Label, primary.Version, !primary.Blocked);
             else
             {
                 bool available = string.Equals(product.Status, "AVAILABLE", StringComparison.OrdinalIgnoreCase)
@@ -182,9 +189,9 @@ public sealed partial class MainWindow : Window
 
             var socialButtons = GetSocialButtons(product, theme);
             SocialLinksPanel.Children.Clear();
-            foreach (var button in socialButtons.Home) SocialLinksPanel.Children.Add(button);
+            foreach (var button in socialButtons.MediaButtons) SocialLinksPanel.Children.Add(button);
             InstallSocialLinksPanel.Children.Clear();
-            foreach (var button in socialButtons.Install) InstallSocialLinksPanel.Children.Add(button);
+            foreach (var button in socialButtons.DirectoryButtons) InstallSocialLinksPanel.Children.Add(button);
 
             // The skeleton is replaced only once, on the first selection that gets this far.
             if (!_homeShown)

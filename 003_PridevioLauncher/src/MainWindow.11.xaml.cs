@@ -39,9 +39,9 @@ public sealed partial class MainWindow
         var ticket = ++this._selectionTicket;
         var product = this._platformCatalog?.Products?.FirstOrDefault(p => p.Id == productId);
         if (product is null || this._selectedProduct?.Product.Id != productId) return;
-        var status = this._platformStatus?.Products?.FirstOrDefault(p => p.ProductId == productId);
+        var status = this._platformStatus?.Products?.FirstOrDefault(p => p.Id == productId);
         var channels = (product.Channels ?? Array.Empty<Channel>())
-            .Select(c => new ChannelChoice(c, status?.Channels?.FirstOrDefault(s => s.ChannelId == c.Id)))
+            .Select(c => new ChannelChoice(c, status?.Channels?.FirstOrDefault(s => s.Id == c.Id)))
             .ToArray();
         var selectedId = this._currentChannel?.Channel.Id;
         var preferredId = this._preferredChannels.GetValueOrDefault(productId);
@@ -76,10 +76,10 @@ public sealed partial class MainWindow
         if (this._queueCancellation is not null) return;
 
         this._presenceMode = ActionBarState.Evaluate(this._mtaRunning, this._presence, productId, this.SinceMtaClosed());
-        this._elsewhereNotice = this._presenceMode == PresenceMode.Elsewhere
+        this._elsewhereNotice = this._presenceMode == PresenceMode.ElsewhereOnline
             ? ActionBarState.DescribePresence(this._presenceMode, this._presence) : null;
         // A running session outranks install, update and server state.
-        if (this._presenceMode is PresenceMode.Playing or PresenceMode.Connecting)
+        if (this._presenceMode is PresenceMode.Connected or PresenceMode.Connecting)
         {
             this.SetPrimary("playing", "Jogando", ActionBarState.DescribePresence(this._presenceMode, this._presence), false);
             return;
@@ -94,7 +94,7 @@ public sealed partial class MainWindow
                 var minBuild = install.MinMtaBuild;
                 ((string ReleaseId, PackageManifest Manifest)? Installed, MtaStatus Mta) check = await Task.Run(async () =>
                 {
-                    (string ReleaseId, PackageManifest Manifest)? installed = this._gameInstaller.CurrentState();
+                    (string ReleaseId, PackageManifest Manifest)? installed = await InstalledStore().LoadAsync(productId, "resources");
                     var build = this._mtaClient.GetMtaBuild();
                     // A missing GTA directory reports Missing before any build comparison. The
                     // build must clear both the launcher minimum and the product minimum, when one

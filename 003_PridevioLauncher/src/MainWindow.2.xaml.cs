@@ -52,7 +52,7 @@ public sealed partial class MainWindow
         // When a session is active on another computer, the user must confirm first, because
         // joining here may disconnect that session.
         if (_elsewhereNotice is not null &&
-            !await ConfirmAsync("Entrar mesmo assim?",
+            !await ConfirmActionAsync("Entrar mesmo assim?",
                 _elsewhereNotice + ". Entrar aqui pode desconectar a sessão do outro computador.", "Entrar", "Cancelar"))
             return;
 
@@ -62,7 +62,7 @@ public sealed partial class MainWindow
         if (channelId is null)
         {
             if (TryGetMtaEndpoint(item.Product, out var host, out var port))
-                await LaunchMtaAsync(item.Product, host, port);
+                await LaunchServerAndCloseIfSuccessfulAsync(item.Product, null, host, port);
             else
                 ShowNotification(NotificationKind.Warning, "Servidor não configurado", "O servidor ainda não tem endereço disponível.");
             return;
@@ -100,8 +100,8 @@ public sealed partial class MainWindow
             if (_notificationsEnabled && ready.State == "READY")
                 NotifyInTray("Sua vaga está pronta", "O MTA será aberto para entrar no servidor.");
 
-            var launched = await LaunchMtaAsync(
-                item.Product, endpoint.Host, endpoint.Port, ready.Ticket?.ExpiresAt);
+            var launched = await LaunchServerAndCloseIfSuccessfulAsync(
+                item.Product, ready.Ticket?.ExpiresAt, endpoint.Host, endpoint.Port);
             // If MTA did not start, the queue slot is released explicitly so the admission is not
             // left held. The lifetime token is used here because the queue token may already be
             // cancelled.
@@ -443,7 +443,7 @@ public sealed partial class MainWindow
                 var createdAt = await InstallationIdentity.GetAsync(LauncherDataPath, reportTimeout.Token);
                 await _platformApi.SendTelemetryAsync(new InstallTelemetry(
                     createdAt, LauncherVersion.Version, Environment.OSVersion.VersionString, productId,
-                    SelectedChannel(), reportStage, outcome,
+                    ResourcesReleaseId(), reportStage, outcome,
                     outcome == "FAILURE" ? errorCode ?? "INSTALL_FAILED" : null, null,
                     reportBytes, watch.ElapsedMilliseconds),
                     _platformAccessToken, reportTimeout.Token);
@@ -505,7 +505,7 @@ public sealed partial class MainWindow
             }
             mandatory = info.Mandatory == true;
             _pendingUpdate = info;
-            return await ApplyUpdateAsync(info, mandatory, ask: true);
+            return await CheckUpdateAsync(info, true, mandatory);
         }
         catch (OperationCanceledException)
         {
@@ -546,7 +546,7 @@ public sealed partial class MainWindow
         // ShowUpdateNotice.
         if (update.Mandatory == true && (_mtaClient.HasRunningClient() || _installationCancellation is not null))
         { ShowNotification(NotificationKind.Warning, "Atualização obrigatória", "Feche o jogo para atualizar o launcher."); return; }
-        try { await ApplyUpdateAsync(update, update.Mandatory == true, ask: true); }
+        try { await CheckUpdateAsync(update, true, update.Mandatory == true); }
         catch (OperationCanceledException) { }
         catch (Exception error) { ShowNotification(NotificationKind.Warning, "Atualização indisponível", error is LauncherApiException api ? api.Message : "Não foi possível instalar a atualização."); }
     }

@@ -99,7 +99,7 @@ public sealed partial class MainWindow
                 }
 
                 // A failed apply ends the loop for this session.
-                if (!await ApplyUpdateAsync(pendingUpdate, true, WindowActive()))
+                if (!await CheckUpdateAsync(pendingUpdate, WindowActive(), true))
                 {
                     break;
                 }
@@ -470,7 +470,7 @@ public sealed partial class MainWindow
             return;
         }
 
-        if (!await ConfirmAsync(
+        if (!await ConfirmActionAsync(
             $"Desinstalar {name}?",
             "Os arquivos deste servidor serão removidos deste computador. O MTA e os outros servidores não são afetados, e você pode instalar de novo quando quiser.",
             "Desinstalar",
@@ -491,7 +491,7 @@ public sealed partial class MainWindow
             {
                 var token = _lifetimeCancellation.Token;
                 var result = await Task.Run(() =>
-                    new Pridevio.Launcher.Platform.LauncherInstaller(downloader).UninstallAsync(item.Product, InstalledStore(), GameDetectionStore(), token), token);
+                    Pridevio.Launcher.Platform.ServerUninstaller.UninstallAsync(productId, InstalledStore(), new Pridevio.Launcher.Platform.PackageInstaller(downloader), token), token);
                 ShowNotification(
                     NotificationKind.Success,
                     "Servidor desinstalado",

@@ -147,7 +147,7 @@ public sealed partial class MainWindow : Window
     {
         // Design sizes are in 100%-scale units. For example, 1000x700 with the Large setting
         // becomes 1200x840 before the monitor scale is applied.
-        var factor = _launcherWindowSize switch { LauncherWindowSize.Large => 1.2, LauncherWindowSize.ExtraLarge => 1.4, _ => 1.0 };
+        var factor = _launcherWindowSize switch { LauncherWindowSize.Medium => 1.2, LauncherWindowSize.Large => 1.4, _ => 1.0 };
         return new((int)Math.Round(designSize.Width * factor),(int)Math.Round(designSize.Height * factor));
     }
 
@@ -206,7 +206,7 @@ public sealed partial class MainWindow : Window
         // refit. _lastDpi is updated before the work is queued, so a burst of move events queues
         // at most one refit per DPI value.
         var dpi = GetDpiForWindow(WindowNative.GetWindowHandle(this)); if (dpi == 0 || dpi == _lastDpi) return; _lastDpi = dpi;
-        DispatcherQueue.TryEnqueue(new DispatcherQueueHandler(() =>
+        DispatcherQueue.TryEnqueue(new Microsoft.UI.Dispatching.DispatcherQueueHandler(() =>
         {
             // Recentering is off here, so the window stays where the user dragged it and is only
             // clamped into the work area.
@@ -268,7 +268,7 @@ public sealed partial class MainWindow : Window
             else
             {
                 ShowLogin();
-                if(outcome==RestoreOutcome.SessionExpired) ShowNotification(NotificationKind.Warning, "Sessão expirada", "Entre novamente para continuar.", true);
+                if(outcome==RestoreOutcome.InvalidSession) ShowNotification(NotificationKind.Warning, "Sessão expirada", "Entre novamente para continuar.", true);
             }
         }
         catch (TaskCanceledException)

@@ -313,7 +313,7 @@ public sealed partial class MainWindow
                 return;
             }
         }
-        await RefreshInstallChecklistAsync();
+        await UpdateInstallPlanStatusAsync();
         // The optional stage is shown only when there are packages to offer; otherwise
         // installation starts directly.
         if (OptionalPackageBoxes().Any()) ShowNewInstallStage("optional"); else await RunInstallationAsync();

@@ -29,10 +29,10 @@ public sealed partial class MainWindow : Window
         SettingsLegalPanel.Visibility = section == "Legal" ? Visibility.Visible : Visibility.Collapsed;
         SettingsIntegrationsPanel.Visibility = section == "Integrations" ? Visibility.Visible : Visibility.Collapsed;
 
-        UpdateSettingsTab(SettingsGeneralTab, SettingsGeneralTabIcon, "nav-general", section == "General");
-        UpdateSettingsTab(SettingsLegalTab, SettingsLegalTabIcon, "nav-install", section == "Legal");
-        UpdateSettingsTab(SettingsAccountTab, SettingsAccountTabIcon, "nav-account", section == "Account");
-        UpdateSettingsTab(SettingsIntegrationsTab, SettingsIntegrationsTabIcon, "nav-about", section == "Integrations");
+        ApplyTabState(SettingsGeneralTab, SettingsGeneralTabIcon, "nav-general", section == "General");
+        ApplyTabState(SettingsLegalTab, SettingsLegalTabIcon, "nav-install", section == "Legal");
+        ApplyTabState(SettingsAccountTab, SettingsAccountTabIcon, "nav-account", section == "Account");
+        ApplyTabState(SettingsIntegrationsTab, SettingsIntegrationsTabIcon, "nav-about", section == "Integrations");
 
         // Opening the Legal section starts a refresh of installed servers without awaiting it, so
         // switching sections is never blocked by it.
@@ -62,7 +62,7 @@ public sealed partial class MainWindow : Window
         // The window is resized and the buttons are restyled before the save, so the new size
         // applies for this session even if the write fails. The warning shown on failure relies on
         // this order.
-        ResizeWindow(GetWindowSize(ApplicationWindowSize), animated: true);
+        ResizeWindow(GetWindowSize(ApplicationWindowSize));
         UpdateSettingsSizeButtons();
 
         try

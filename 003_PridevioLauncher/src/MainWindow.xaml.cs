@@ -74,7 +74,7 @@ public sealed partial class MainWindow : Window
     private TimeSpan? _mtaLaunchedAt;
     private TimeSpan _mtaRunningSince;
     private int _presenceEpoch;
-    private PresenceMode _presenceMode = PresenceMode.Idle;
+    private PresenceMode _presenceMode = PresenceMode.Normal;
     private string _elsewhereNotice;
     private int _selectionTicket;
     private bool _selectionDirty;

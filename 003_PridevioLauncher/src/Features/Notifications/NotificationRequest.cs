@@ -20,7 +20,7 @@ public sealed record NotificationRequest(
     TimeSpan? Duration = null,
     bool PlaySound = false);
 
-public interface INotificationService
+public interface INotificationService : IDisposable
 {
     void Show(NotificationRequest request);
 }
