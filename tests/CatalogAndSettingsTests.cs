@@ -79,6 +79,20 @@ public sealed class CatalogAndSettingsTests
     }
 
     [Fact]
+    public async Task TheInstallationIdIsKeptAndAnInvalidOneReplaced()
+    {
+        using var folder = new TempFolder();
+
+        var first = await Pridevio.Launcher.Services.InstallationIdentity.GetAsync(folder.Path, default);
+        Assert.Equal(first, await Pridevio.Launcher.Services.InstallationIdentity.GetAsync(folder.Path, default));
+        File.WriteAllText(folder.Sub("installation-id"), "not a guid");
+        var replaced = await Pridevio.Launcher.Services.InstallationIdentity.GetAsync(folder.Path, default);
+
+        Assert.NotEqual(first, replaced);
+        Assert.True(Guid.TryParse(replaced, out _));
+    }
+
+    [Fact]
     public void TheEmbeddedProductionPolicyGivesAnHttpsApiAtTheHostRoot()
     {
         var configuration = LauncherConfigurationLoader.Load();

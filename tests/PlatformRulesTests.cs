@@ -112,6 +112,12 @@ public sealed class PlatformRulesTests
         Assert.Equal("/cache/Resources", MtaCachePath.Resolve("/cache/Resources"));
         Assert.Null(MtaCachePath.Resolve("relative/cache"));
         Assert.Equal(Path.Combine("/games/mta", "mods", "deathmatch", "resources"), MtaCachePath.ForInstall("/games/mta"));
+
+        // A registered MTA root counts only when absolute and holding MTA/core.dll.
+        var core = Path.Combine("/games/mta", "MTA", "core.dll");
+        Assert.Equal("/games/mta", MtaInstallRoot.Validate("/games/mta/", path => path == core)?.TrimEnd('/'));
+        Assert.Null(MtaInstallRoot.Validate("/games/empty", path => path == core));
+        Assert.Null(MtaInstallRoot.Validate("games/mta", _ => true));
     }
 
     [Fact]

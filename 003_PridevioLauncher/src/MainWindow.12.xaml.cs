@@ -19,9 +19,10 @@ public sealed partial class MainWindow
     private static extern nint GetForegroundWindow();
 
     /// <summary>
-    /// The launcher accepts the MTA 1.7 client; an older or unreadable one counts as outdated.
+    /// The launcher needs MTA 1.7 build 26909 or newer, as the installation modal tells the player;
+    /// an older or unreadable client counts as outdated.
     /// </summary>
-    private static readonly Version MinimumMtaBuild = new(1, 7);
+    private static readonly Version MinimumMtaBuild = new(1, 7, 0, 26909);
 
     /// <summary>
     /// The per-user folder that holds settings, installed manifests, staging and the installation id.

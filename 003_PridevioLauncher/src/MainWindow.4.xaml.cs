@@ -69,6 +69,8 @@ public sealed partial class MainWindow : Window
     {
         InitializeComponent();
         ChannelSelector.SelectionChanged += (_, _) => ChannelSelector_SelectionChanged();
+        foreach (var sizeButton in new[] { SettingsSmallButton, SettingsMediumButton, SettingsLargeButton }) sizeButton.Click += SettingsSize_Click;
+        NewsList.PointerWheelChanged += NewsList_PointerWheelChanged;
         RootGrid.KeyDown += RootGrid_KeyDown;
         LanguageDropdown.ItemsSource = new object[] { "Português" };
         LanguageDropdown.SelectedItem = "Português";
