@@ -147,7 +147,7 @@ public sealed partial class MainWindow : Window
 
     private SizeInt32 GetWindowSize(SizeInt32 designSize)
     {
-        // Design sizes are in 100%-scale units. For example, 1000x700 with the Large setting
+        // Design sizes are in 100%-scale units. For example, 1000x700 with the Medium setting
         // becomes 1200x840 before the monitor scale is applied.
         var factor = _launcherWindowSize switch { LauncherWindowSize.Medium => 1.2, LauncherWindowSize.Large => 1.4, _ => 1.0 };
         return new((int)Math.Round(designSize.Width * factor),(int)Math.Round(designSize.Height * factor));
