@@ -133,7 +133,6 @@ public sealed partial class MainWindow : Window
             HomePlatformText.Text = theme.DisplayName;
             HomePlatformLogoImage.Source = new BitmapImage(new Uri(theme.FallbackLogoUri));
             HomeOnlineText.Text = item.OnlineText;
-            HomeVersionText.Text = $"Versão: {_platformCatalog?.Products?.FirstOrDefault(p => p.Id == product.Id)?.Install?.Version ?? "—"}";
             var selectionToken = selectionCancellation.Token;
             if (!_homeShown) ShowHomeSkeleton();
             string? backgroundUrl = product.Background?.Url ?? product.Cover?.Url;
@@ -141,7 +140,8 @@ public sealed partial class MainWindow : Window
             // after news has been chosen.
             Task<BitmapImage?> imageTask = GetImageOrNullAsync(backgroundUrl, selectionToken, 739, 630);
             var productNews = _catalog?.News ?? [];
-            var localNews = productNews.Where(LocalizedNews).ToArray();
+            // At most four news items of the product: the featured one and three in the list.
+            var localNews = productNews.Where(LocalizedNews).Take(4).ToArray();
             var cachedNews = _newsCache.GetValueOrDefault(product.Id);
             // Cached news is wrapped as a finished task so both paths share one shape, but only
             // the uncached path renders through ApplyNewsAsync.

@@ -38,6 +38,7 @@ public sealed partial class MainWindow
         // their await.
         var ticket = ++this._selectionTicket;
         var product = this._platformCatalog?.Products?.FirstOrDefault(p => p.Id == productId);
+        if (this._selectedProduct?.Product.Id == productId) this.HomeVersionText.Text = $"Versão: {product?.Install?.Version ?? "—"}";
         if (product is null || this._selectedProduct?.Product.Id != productId) return;
         var status = this._platformStatus?.Products?.FirstOrDefault(p => p.Id == productId);
         var channels = (product.Channels ?? Array.Empty<Channel>())

@@ -18,6 +18,9 @@ public sealed partial class MainWindow
     [DllImport("user32.dll")]
     private static extern nint GetForegroundWindow();
 
+    [DllImport("user32.dll")]
+    private static extern bool PostMessage(nint hwnd, uint message, nint wParam, nint lParam);
+
     /// <summary>
     /// The launcher needs MTA 1.7 build 26909 or newer, as the installation modal tells the player;
     /// an older or unreadable client counts as outdated.

@@ -406,6 +406,8 @@ public sealed partial class MainWindow
             // like the rest of the install.
             await Task.Delay(500, cancellation.Token);
             HideInstallationImmediately();
+            // The cached check still holds the old release; it goes before the refresh reads it.
+            _installCache.Remove(productId);
             await UpdatePlatformSelectionAsync(productId);
         }
         catch (OperationCanceledException)

@@ -455,6 +455,8 @@ public sealed partial class MainWindow : Window
     private void ShowLogin()
     {
         HideSettingsImmediately(); HideInstallationImmediately();
+        // Back on the credentials panel with no code left, and the tray no longer offers "Jogar".
+        BackToLoginButton_Click(this, null!); UpdateTrayState("Pridevio Launcher", false);
         ResizeWindow(GetWindowSize(LoginWindowSize));
         LoadingView.Visibility = Visibility.Collapsed;
         // Focus is queued so it runs after the login view has become visible and been laid out.

@@ -115,7 +115,12 @@ public sealed partial class MainWindow : Window
         }
     }
 
-    private void CloseButton_Click(object sender, RoutedEventArgs eventArgs) => Close();
+    /// <summary>
+    /// Makes the close request Alt+F4 and the taskbar make (SC_CLOSE), which raises AppWindow.Closing, so
+    /// OnAppWindowClosing decides between hiding in the tray and closing; Window.Close would skip it.
+    /// </summary>
+    private void CloseButton_Click(object sender, RoutedEventArgs eventArgs) =>
+        PostMessage(WinRT.Interop.WindowNative.GetWindowHandle(this), 0x0112 /* WM_SYSCOMMAND */, 0xF060 /* SC_CLOSE */, 0);
 
     private void ForgotPasswordButton_Click(object sender, RoutedEventArgs eventArgs) =>
         OpenOfficialWebsite("/auth/forgot");

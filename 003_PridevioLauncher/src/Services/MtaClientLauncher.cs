@@ -11,6 +11,7 @@ namespace Pridevio.Launcher.Services;
 public sealed class MtaClientLauncher
 {
     private const string MtaKey = @"SOFTWARE\WOW6432Node\Multi Theft Auto: San Andreas All";
+    private const string GtaKey = @"SOFTWARE\WOW6432Node\Rockstar Games\GTA San Andreas\Installation";
     /// <summary>
     /// The loader and the game process it starts; either one running means MTA is open.
     /// </summary>
@@ -36,10 +37,21 @@ public sealed class MtaClientLauncher
         return executablePath.Length > 0;
     }
 
+    /// <summary>
+    /// The folder an installed MTA records, else where the game records itself (ExePath, the quoted
+    /// path of gta_sa.exe), else its default folder; those two only when they hold gta_sa.exe.
+    /// </summary>
     public bool TryFindGtaDirectory(out string directory)
     {
         directory = ReadMachineValue(MtaKey + @"\Common", "GTA:SA Path")?.Trim().Trim('"') ?? "";
-        return directory.Length > 0 && Path.IsPathFullyQualified(directory) && Directory.Exists(directory);
+        if (directory.Length > 0 && Path.IsPathFullyQualified(directory) && Directory.Exists(directory)) return true;
+        var recorded = ReadMachineValue(GtaKey, "ExePath")?.Trim().Trim('"');
+        directory = new[]
+            {
+                recorded is { Length: > 0 } && Path.IsPathFullyQualified(recorded) ? Path.GetDirectoryName(recorded) : null,
+                Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), "Rockstar Games", "GTA San Andreas")
+            }.FirstOrDefault(folder => folder is not null && File.Exists(Path.Combine(folder, "gta_sa.exe"))) ?? "";
+        return directory.Length > 0;
     }
 
     /// <summary>
