@@ -390,6 +390,7 @@ public sealed partial class MainWindow : Window
         catch (PridevioApiException exception) { ShowNotification(NotificationKind.Error, GetApiErrorTitle(exception), MapApiError(exception), true); }
         catch (HttpRequestException) { ShowNotification(NotificationKind.Error, "API indisponível", "Tente novamente em instantes.", true); }
         catch (TaskCanceledException) { ShowNotification(NotificationKind.Error, "Tempo esgotado", "A API demorou para responder. Tente novamente.", true); }
+        catch (Exception) { ShowNotification(NotificationKind.Error, "Login não concluído", "Tente novamente em instantes.", true); }
         finally { SetLoginBusy(false); }
     }
 

@@ -76,7 +76,8 @@ public sealed partial class MainWindow : Window
         try
         {
             var catalog = await api.GetLauncherCatalogAsync(_lifetimeCancellation.Token);
-            await cache.WriteAsync(catalog, _lifetimeCancellation.Token);
+            // A failed cache write (a locked or full disk) still lets the fresh catalogue render.
+            try { await cache.WriteAsync(catalog, _lifetimeCancellation.Token); } catch (Exception exception) when (exception is not OperationCanceledException) { }
             await RenderCatalogAsync(catalog);
         }
         catch (OperationCanceledException)

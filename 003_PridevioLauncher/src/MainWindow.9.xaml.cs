@@ -55,6 +55,10 @@ public sealed partial class MainWindow : Window
             try
             {
                 installer = await downloader.StageUpdateAsync(file, Path.Combine(LauncherDataPath, "updates"), _lifetimeCancellation.Token, progress);
+                // The installer runs hidden with no prompts and is asked to close running
+                // applications, which includes this launcher. A failed start (a declined elevation
+                // prompt) gives the buttons back like a failed download.
+                if (Process.Start(new ProcessStartInfo(installer) { UseShellExecute = true, Arguments = "/SP- /VERYSILENT /SUPPRESSMSGBOXES /NORESTART /CLOSEAPPLICATIONS", WindowStyle = ProcessWindowStyle.Hidden }) == null) throw new IOException("Não foi possível iniciar a atualização.");
             }
             catch
             {
@@ -62,9 +66,6 @@ public sealed partial class MainWindow : Window
                 CheckUpdateButton.Content = "Verificar atualizações";
                 throw;
             }
-            // The installer runs hidden with no prompts and is asked to close running
-            // applications, which includes this launcher.
-            if (Process.Start(new ProcessStartInfo(installer) { UseShellExecute = true, Arguments = "/SP- /VERYSILENT /SUPPRESSMSGBOXES /NORESTART /CLOSEAPPLICATIONS", WindowStyle = ProcessWindowStyle.Hidden }) == null) throw new IOException("Não foi possível iniciar a atualização.");
             // The launcher exits right after starting the installer so the installed files are
             // free to be replaced.
             ExitLauncher();

@@ -94,7 +94,7 @@ public sealed class PridevioApiClient
         try
         {
             using var document = JsonDocument.Parse(raw);
-            return document.RootElement.TryGetProperty("data", out var data) && data.TryGetProperty("message", out var message)
+            return document.RootElement.TryGetProperty("data", out var data) && data.ValueKind == JsonValueKind.Object && data.TryGetProperty("message", out var message)
                 ? message.GetString() : null;
         }
         catch (JsonException) { return null; }

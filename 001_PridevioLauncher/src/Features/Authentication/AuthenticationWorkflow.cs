@@ -34,7 +34,7 @@ public sealed class AuthenticationWorkflow
             return (RestoreOutcome.InvalidSession, null);
         }
         // Tokens rotate: persist the replacement refresh token before loading the session.
-        var currentRefresh = tokenData.RefreshToken ?? storedToken;
+        var currentRefresh = string.IsNullOrWhiteSpace(tokenData.RefreshToken) ? storedToken : tokenData.RefreshToken;
         if (!string.IsNullOrWhiteSpace(tokenData.RefreshToken))
         {
             // Saving before loading the profile keeps the rotated token even if the profile or
